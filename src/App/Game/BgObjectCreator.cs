@@ -1,0 +1,14 @@
+using UniRx;
+using UnityEngine;
+using UnityGame.App.Game;
+using R = UnityGame.App.Game.RoadData;
+
+namespace UnityGame.App.Game
+{
+    /// <summary>
+    /// Empty component; it has no behaviour to keep in step with anything.
+    /// </summary>
+    public class BgObjectCreator : MonoBehaviour
+    {
+    }
+}

@@ -9,7 +9,7 @@ using UnityGame.App.Game.Pooler;
 using UnityGame.App.Manager;
 using UnityGame.Data;
 using UnityGame.Utility;
-using static Define;
+using UnityGame.App.Game.Define;
 
 namespace UnityGame.App.Game
 {
@@ -424,7 +424,7 @@ namespace UnityGame.App.Game
         /// </summary>
         public Param2<Vector2, float> GetContinuePoint(int roadNo, Vector2 p)
         {
-            var road = GetComponentsInChildren<Road>().Where(x => x.RoadInfo.No >= roadNo).Where(x=>x.RoadInfo.Road.RoadType == RoadType.Straight || x.RoadInfo.Road.RoadType == RoadType.Levelup).FirstOrDefault();
+            var road = GetComponentsInChildren<Road>().Where(x => x.RoadInfo.No >= roadNo).Where(x=>x.RoadInfo.Road.RoadType == RoadType.Straight || x.RoadInfo.Road.RoadType == RoadType.Levelup).OrderBy(x => x.RoadInfo.No).FirstOrDefault();
             var startpos = road.transform.position;
             var endpos = startpos + road.transform.rotation * (Vector3)Vector2.up * road.RoadInfo.Road.Length;
 
@@ -465,7 +465,7 @@ namespace UnityGame.App.Game
             var prev = _CoinStream.Value;
             _CoinStream.Value += amount;
 
-            var diff = (int)(_CoinStream.Value - prev);
+            var diff = (int)_CoinStream.Value - (int)prev;
             if( diff > 0)
             {
                 UnityGame.App.Manager.SaveManager.Instance.Coin += diff;

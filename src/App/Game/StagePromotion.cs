@@ -46,7 +46,7 @@ namespace UnityGame.App.Game
                 {
                     // The popup writes the picked index into param before closing.
                     _SelectIndex = param.GetParam<int>();
-                    Camera.main.backgroundColor = _SetData[_SelectIndex].Level.BgColor;
+                    UnityEngine.Camera.main.backgroundColor = _SetData[_SelectIndex].Level.BgColor;
                     
                     base.Start();
                 });
@@ -90,9 +90,6 @@ namespace UnityGame.App.Game
             // The front phases are picked in turn and wrap with the modulo.
             var set = _SetData[_SelectIndex];
             var phase = set.Level.PhaseFront[_Creator.CreateCount % set.Level.PhaseFront.Count];
-            // CreateCount goes up twice per call, so with an even phase count the modulo only
-            // reaches even indexes.
-            _Creator.CreateCount++;
 
             _Creator.Queue.Add(new Stage.Queue { Phase = phase, Level = set.Level });
             _Creator.CreateCount++;

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityGame.Core;
 using UniRx;
 using UnityGame.Utility;
+using UnityGame.App.Game.Define;
 
 
 namespace UnityGame.App.Manager
@@ -22,22 +23,22 @@ namespace UnityGame.App.Manager
             StreamStatus.Where(s => s == GameStatus.Init).DelayFrame(1).Subscribe(_ =>
             {
                 Debug.Log("GameStatus init");
-                StreamStatus.OnNext(GameStatus.Play);
+                StreamStatus.OnNext(GameStatus.Game);
             });
 
             //  Play
-            StreamStatus.Where(s => s == GameStatus.Play).Subscribe(_ =>
+            StreamStatus.Where(s => s == GameStatus.Game).Subscribe(_ =>
             {
                 Debug.Log("GameStatus Play");
                 // Each run lasts 5 seconds of play before game over.
                 Timer.Set(this.gameObject, 5f, () =>
                 {
-                    StreamStatus.OnNext(GameStatus.GameOver);
+                    StreamStatus.OnNext(GameStatus.Gameover);
                 });
             });
 
             //  GameOver
-            StreamStatus.Where(s => s == GameStatus.GameOver).Subscribe(_ =>
+            StreamStatus.Where(s => s == GameStatus.Gameover).Subscribe(_ =>
             {
                 Debug.Log("GameStatus GameOver");
             });

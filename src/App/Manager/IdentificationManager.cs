@@ -1,5 +1,6 @@
 using UniRx;
 using UnityEngine;
+using UnityGame.App.Game.Define;
 
 namespace UnityGame.App.Manager
 {

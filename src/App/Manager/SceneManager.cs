@@ -105,7 +105,7 @@ namespace UnityGame.App.Manager
         /// <param name="name">シーン名</param>
         /// <param name="isSingle">既読シーンをリロードしない.</param>
         /// <param name="param">シーンが保持するデータ</param>
-        public void Change(string name, bool isSingle, object param = null)
+        public void Change(string name, bool isSingle = false, object param = null)
         {
             // Set before loading starts, so Reload targets the requested scene even if the load
             // has not finished.

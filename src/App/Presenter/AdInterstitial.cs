@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityGame.App.Manager;
 using UnityGame.Core;
 using UnityGame.Data;
+using UnityGame.App.Game.Define;
 
 namespace UnityGame.App.Presenter
 {
@@ -17,7 +18,7 @@ namespace UnityGame.App.Presenter
 		void Start()
 		{
 			GameController.Instance.StreamStatus
-			.Where(x => x == GameStatus.GameOver)
+			.Where(x => x == GameStatus.Gameover)
 			.Subscribe(_ => 
 			{
 				var save = SaveManager.Instance;

@@ -91,7 +91,7 @@ namespace UnityGame.App.Presenter
 				.Subscribe(_ =>
 				{
 					// An interstitial ad is requested every time the result screen opens.
-					AdInterstitial.Show();
+					UnityGame.Ad.AdInterstitial.Show();
 				});
 		}
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using Protector;
 using UnityGame.Core.UI;
 using UnityGame.Utility;
 using UnityGame.App.Manager;

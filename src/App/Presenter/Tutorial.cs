@@ -8,7 +8,7 @@ using UniRx.Triggers;
 using UnityEngine.SceneManagement;
 using UnityGame.Core;
 using UnityEngine.Events;
-using UnityGame.App.Game.Player.Tutorial;
+using static UnityGame.App.Game.Player.Tutorial;
 
 namespace UnityGame.App.Presenter
 {

@@ -23,9 +23,9 @@ namespace UnityGame.App.Scene
             base.Init();
 
             // 起動フラグを操作する
-            Config.IsFirstBoot = !SaveManager.Instance.Config.IsFirstBoot;
+            Config.IsFirstBoot = SaveManager.Instance.Config.IsFirstBoot;
             // Saved right away so the next session is no longer treated as the first.
-            SaveManager.Instance.Config.IsFirstBoot = true;
+            SaveManager.Instance.Config.IsFirstBoot = false;
             SaveManager.Instance.Save();
         }
 

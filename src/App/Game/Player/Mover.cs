@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
 using UniRx.Triggers;
-using Define;
+using UnityGame.App.Game.Define;
 using UnityGame.App.Manager;
 using UnityGame.Utility;
 using UnityGame.Data;
@@ -309,6 +309,9 @@ namespace UnityGame.App.Game.Player
                     resetParam();
                     roadNo = -1;
                     roadCurve = null;
+                    // Pooled curve pieces come back in the next run, so the last run's curve must
+                    // not stay barred from being picked.
+                    oldRoadCurve = null;
                     roadCurrent = null;
                     curvePoint = null;
                     roadQuat = Quaternion.identity;
@@ -351,20 +354,21 @@ namespace UnityGame.App.Game.Player
             // Holds the loop sound currently playing so it can be stopped before a new one starts
             // or when drift ends.
             var loopSe = SoundManager.Se.Decide;
+            var loopIndex = -1;
             prov.OnDriftStream
                 .Where(x => x == true)
                 .Subscribe(_ => {
-                    SoundManager.Instance?.StopSe(loopSe);
-                    // Random.Range with integers excludes the upper bound, so this picks Sound1 or
-                    // the value right after it.
-                    loopSe = SoundManager.Se.Sound1 + UnityEngine.Random.Range(0, 2);
-                    SoundManager.Instance?.PlaySe(loopSe);
+                    SoundManager.Instance?.StopSe(loopSe, loopIndex);
+                    // Random.Range with integers excludes the upper bound, so this picks Drift1 or
+                    // the value right after it, Drift2.
+                    loopSe = SoundManager.Se.Drift1 + UnityEngine.Random.Range(0, 2);
+                    loopIndex = SoundManager.Instance?.PlaySe(loopSe) ?? -1;
                 })
                 .AddTo(this);
             prov.OnDriftStream
                 .Where(x => x == false)
                 .Subscribe(_ => {
-                    SoundManager.Instance?.StopSe(loopSe);
+                    SoundManager.Instance?.StopSe(loopSe, loopIndex);
                 })
                 .AddTo(this);
         }

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UnityGame.Data
+{
+    /// <summary>
+    /// Base of the game's data assets.
+    /// </summary>
+    public class DataBase : ScriptableObject
+    {
+    }
+}

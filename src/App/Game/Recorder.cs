@@ -112,7 +112,7 @@ namespace UnityGame.App.Game
             // チケット取得
             stage
                 .OnCoinStream()
-                .Subscribe(x => count[(int)AchievementConditions.Coin] = (int)x);
+                .Subscribe(x => count[(int)AchievementConditions.Coin] = (int)x - coinTotal);
 
             // チケットリザルト
             stage

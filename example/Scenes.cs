@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UniRx.Triggers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityGame.App;
+using UnityGame.App.Game;
+using UnityGame.App.Game.Effect;
+using UnityGame.App.Game.Player;
+using UnityGame.App.Game.Pooler;
+using UnityGame.App.Manager;
+using UnityGame.App.Presenter;
+using UnityGame.Core.UI;
+using UnityGame.Data;
+using UnityGame.Utility;
+using static Example.Build;
+using GameCamera = UnityGame.App.Game.Camera;
+using PlayerRenderer = UnityGame.App.Game.Player.Renderer;
+using TutorialPrompt = UnityGame.App.Presenter.Tutorial;
+using Camera = UnityEngine.Camera;
+
+namespace Example
+{
+    /// <summary>
+    /// The build list (0 Init, 1 Game), each scene built in code with what its scripts look up
+    /// (see /tmp/team/scene-survey.md).
+    /// </summary>
+    public static class Scenes
+    {
+        /// <summary>Registers the build list; "Promotion" is the Game scene with StagePromotion, started instead of Init.</summary>
+        public static void Register()
+        {
+            Names.Clear();
+            Add("Init", Init);
+            Add("Game", () => Game(false));
+            Add("Promotion", () => Game(true));
+        }
+
+        /// <summary>The build list's scene names, in order.</summary>
+        public static readonly List<string> Names = new List<string>();
+
+        private static void Add(string name, Action build)
+        {
+            Names.Add(name);
+            Host.RegisterScene(name, build);
+        }
+
+        public static void Init()
+        {
+            Obj("Init").AddComponent<UnityGame.App.Scene.Init>();
+        }
+
+        public static void Game(bool promotion)
+        {
+            // Managers first: their Awake runs first, so the save is loaded before anyone reads it.
+            Obj("SaveManager").AddComponent<SaveManager>();
+            var clips = Enumerable.Range(0, Enum.GetValues(typeof(SoundManager.Se)).Length)
+                .Select(x => AudioClip.Create(((SoundManager.Se)x).ToString(), 44100, 1, 44100, false)).ToList();
+            Obj("SoundManager").Add<SoundManager>("_SeClips", clips);
+            Obj("SceneManager").AddComponent<UnityGame.App.Manager.SceneManager>();
+            Obj("EffectManager").AddComponent<EffectManager>();
+            Obj("GameController").AddComponent<GameController>();
+            Obj("IdentificationManager").AddComponent<IdentificationManager>();
+            var dataGame = Data<DataGame>("Game");
+            var dataSkin = Data<DataSkin>("Skin");
+            var dataLevel = Data<DataLevel>("Level");
+
+            // Popups opened by type name through UIManager.Show live under it.
+            var popups = Ui("UIManager", null);
+            popups.AddComponent<Canvas>();
+            popups.AddComponent<UIManager>();
+            Popup<Continue>(popups, (c, ui) =>
+            {
+                var gauge = Image(ui, "Gauge");
+                gauge.gameObject.AddComponent<Button>();
+                Text(gauge.gameObject, "Label", "Continue (video)");
+                Set(c, "_DataGame", dataGame);
+                Set(c, "_ImageGauge", gauge);
+                Set(c, "_BtnCancel", Button(ui, "Skip", "No thanks"));
+            });
+            Popup<Result>(popups, (c, ui) =>
+            {
+                Text(ui, "Title", "Coins");
+                Set(c, "_TextGetCoin", Text(ui, "GetCoin"));
+                Set(c, "_BtnAds", Button(ui, "Video", "Double coins (video)"));
+                Set(c, "_BtnDecide", Button(ui, "Next", "Next"));
+                Animator(ui, Controller(("ShowAds", 0.3f, "IsShowAds", null)));
+            });
+            Popup<MessagePopup>(popups, (c, ui) =>
+            {
+                Set(c, "_Text", Text(ui, "Message"));
+                Set(c, "_BtnLeft", Button(ui, "Left"));
+                Set(c, "_BtnRight", Button(ui, "Right"));
+                Set(c, "_BtnCenter", Button(ui, "Center"));
+            });
+            Popup<SkinUnlock>(popups, (c, ui) =>
+            {
+                Text(ui, "Title", "New skin");
+                Set(c, "_DataSkin", dataSkin);
+                Set(c, "_ImageSkin", Image(ui, "Skin"));
+                Set(c, "_BtnDecide", Button(ui, "Ok", "OK"));
+            });
+
+            // The scene root: camera, event system and the canvas with the HUD and the game's popups.
+            // It comes before the stage so that its Start (the banner) runs before StagePromotion's.
+            var root = Obj("Game");
+            var cam = Obj("Main Camera", root, Tag.Camera);
+            cam.transform.position = new Vector3(0, 0, -10);
+            cam.AddComponent<Camera>().orthographicSize = 10;
+            cam.AddComponent<GameCamera>();
+            cam.Add<BgColorChanger>("_DataLevel", dataLevel);
+            Obj("EventSystem", root).AddComponent<EventSystem>();
+            var canvas = Ui("Canvas", root);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasGroup>();
+            Hud(canvas, dataGame, dataSkin);
+            Popup<Top>(canvas, (c, ui) =>
+            {
+                Text(ui, "Title", "DRIFT POST");
+                Set(c, "_BtnStart", Button(ui, "Start", "Tap to start"));
+                var achievement = Button(ui, "Achievement");
+                Image(achievement.gameObject, "Badge").gameObject.AddComponent<AchievementBadge>();
+                Set(c, "_BtnAchievement", achievement);
+                var skin = Button(ui, "Skin");
+                Image(skin.gameObject, "Badge").gameObject.Add<SkinBadge>("_DataSkin", dataSkin);
+                Set(c, "_BtnSkin", skin);
+                Set(c, "_BtnRanking", Button(ui, "Ranking"));
+                var sound = Button(ui, "Sound", "").gameObject;
+                sound.Add<SwitchUI>("_On", Text(sound, "On", "Sound ON").gameObject, "_Off", Text(sound, "Off", "Sound OFF").gameObject);
+                sound.AddComponent<SoundSetting>();
+                Animator(ui, Controller(("End", 0.3f, "IsEnd", null)));
+            });
+            Popup<ResultCommon>(canvas, (c, ui) =>
+            {
+                Set(c, "_DataGame", dataGame);
+                Text(ui, "ScoreLabel", "Score");
+                Set(c, "_TextScore", Text(ui, "Score"));
+                Text(ui, "BestLabel", "Best");
+                Set(c, "_TextHighScore", Text(ui, "Best"));
+            });
+            Popup<ContinueCount>(canvas, (c, ui) => Set(c, "_Text", Text(ui, "Count")));
+            Popup<Loginbonus>(canvas, (c, ui) =>
+            {
+                Set(c, "_DataLoginbonus", Data<DataLoginbonus>("Loginbonus"));
+                Set(c, "_DataSkin", dataSkin);
+                Set(c, "_PrefabUI", Prefabs.LoginbonusUI);
+                Set(c, "_PrefabItemS", Prefabs.LoginbonusItemS);
+                Set(c, "_PrefabItemL", Prefabs.LoginbonusItemL);
+                Set(c, "_PrefabItemSkin", Prefabs.LoginbonusItemSkin);
+            });
+            Obj("AdInterstitial", canvas).Add<UnityGame.App.Presenter.AdInterstitial>("_DataSystem", Data<DataSystem>("System"));
+            root.AddComponent<UnityGame.App.Scene.Game>();
+            // The stage, its poolers and the player sit outside the scene root, so that showing
+            // another scene (which switches the root's children off) leaves a run's state alone.
+            var stage = Obj("Stage", null, Tag.Game.Stage);
+            if (promotion)
+            {
+                var sets = dataLevel.Levels.Select(x => new StagePromotion.SetData { Name = $"Level {x.Lv}", Level = x }).ToList();
+                stage.Add<StagePromotion>("_DataSkin", dataSkin, "_SetData", sets);
+                Popup<PromotionUI>(popups, (c, ui) =>
+                {
+                    var item = Button(ui, "Item", "");
+                    item.gameObject.SetActive(false);
+                    Set(c, "_OriginalItem", item.gameObject);
+                });
+            }
+            else
+            {
+                stage.AddComponent<Stage>();
+            }
+            var s = stage.GetComponent<Stage>();
+            Set(s, "_DataLevel", dataLevel);
+            Set(s, "_DataStage", Data<DataStage>("Stage"));
+            Set(s, "_DataStageFixed", Data<DataStage>("StageFixed"));
+            Set(s, "_DataBgObject", Data<DataBgObject>("BgObject"));
+            Set(s, "_DataBgObjectFixed", Data<DataBgObject>("BgObjectFixed"));
+            Obj("RoadStraightPooler", null, Tag.Pooler.RoadStright).AddComponent<RoadStraightPooler>();
+            Obj("RoadCurveLPooler", null, Tag.Pooler.RoadCurveL).AddComponent<RoadCurveLPooler>();
+            Obj("RoadCurveSPooler", null, Tag.Pooler.RoadCurveS).AddComponent<RoadCurveSPooler>();
+            Obj("RoadCurvePointPooler", null, Tag.Pooler.RoadCurvePoint).AddComponent<RoadCurvePointPooler>();
+            Obj("RoadLevelupPooler", null, Tag.Pooler.RoadLevelup).AddComponent<RoadLevelupPooler>();
+            Obj("PostPooler", null, Tag.Pooler.Post).AddComponent<PostPooler>();
+            Obj("BgObjectPooler", null, Tag.Pooler.BgObject).AddComponent<BgObjectPooler>();
+            Obj("CoinPooler", null, Tag.Pooler.Coin).AddComponent<CoinPooler>();
+            Player(dataGame);
+            Obj("Recorder").Add<Recorder>("_DataAchievement", Data<DataAchievement>("Achievement"));
+            Obj("Analytics", null, Tag.Analytics).Add<Analytics>("_DataSkin", dataSkin);
+            Obj("DateTime", null, Tag.DateTime).AddComponent<GetTimeFromNICT>();
+            var high = Obj("HighScore", null, Tag.Game.HighScore);
+            high.Add<HighScore>("_Marker", Sprite(high, "Marker", false).gameObject);
+
+        }
+
+        /// <summary>A popup: the component on an object whose child "UI" is what opens and closes.</summary>
+        public static T Popup<T>(GameObject parent, Action<T, GameObject> fill) where T : UIBase
+        {
+            var go = Ui(typeof(T).Name, parent);
+            var ui = Ui("UI", go);
+            var c = go.AddComponent<T>();
+            Set(c, "_UI", ui);
+            fill(c, ui);
+            return c;
+        }
+
+        private static void Player(DataGame dataGame)
+        {
+            var go = Obj("Player", null, Tag.Player);
+            var car = Obj("Car", go);
+            var body = Sprite(car, "Body");
+            var shadow = Sprite(car, "Shadow");
+            shadow.transform.localPosition = new Vector3(0.1f, -0.1f, 0);
+            var trail = Obj("Trail", go).AddComponent<TrailRenderer>();
+            var trailPerfect = Obj("TrailPerfect", go).AddComponent<TrailRenderer>();
+            var particle = Obj("Particle", go).AddComponent<ParticleSystem>();
+            var dead = Sprite(go, "DeadEffect", false).gameObject;
+            var perfect = Obj("PerfectEffect", go, null, false);
+            var fever = Obj("FeverParticle", perfect);
+            fever.Add<FeverParticle>("_Particle", fever.AddComponent<ParticleSystem>());
+            go.Add<Provider>("_DataPlayer", Data<DataPlayer>("Player"), "_DataGame", dataGame);
+            go.AddComponent<Mover>();
+            go.AddComponent<Inputter>();
+            go.Add<Effector>("_Trail", trail, "_TrailPerfect", trailPerfect, "_Particle", particle,
+                "_EffectDead", dead, "_RendererBody", body, "_EffectPerfect", perfect);
+            go.AddComponent<Perfector>();
+            go.Add<PlayerRenderer>("_RendererBody", body, "_RendererShadow", shadow);
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<CircleCollider2D>().radius = 0.25f;
+        }
+
+        private static void Hud(GameObject canvas, DataGame dataGame, DataSkin dataSkin)
+        {
+            var hud = Ui("Hud", canvas, Tag.UI.Hud);
+            var icon = Image(hud, "CoinIcon", Tag.Hud.Coin);
+            Text(hud, "Coins").gameObject.Add<CoinPresenter>("_Coin", icon.transform);
+            Ui("CoinFly", hud, Tag.UI.Coin);
+            var perfect = Ui("Perfect", hud);
+            Text(perfect, "Text");
+            perfect.Add<PerfectPresenter>("_DataGame", dataGame);
+            var levelup = Ui("Levelup", hud);
+            var levelupRoot = Ui("Root", levelup);
+            Text(levelupRoot, "Text", "LEVEL UP!");
+            levelup.Add<LevelupPresenter>("_Root", levelupRoot);
+            var tutorial = Ui("Tutorial", hud);
+            var tutorialRoot = Ui("Root", tutorial, null, false);
+            var complete = ScriptableObject.CreateInstance<ObservableStateMachineTrigger>();
+            var controller = Controller(("Appear", 0.2f, "IsAppear", null), ("Release", 0.2f, "IsRelease", null),
+                ("Complete", 0.5f, "IsComplete", null), ("Reset", 0.2f, null, "IsReset"));
+            controller.States.First(x => x.Name == "Complete").Behaviours.Add(complete);
+            Animator(tutorialRoot, controller);
+            var texts = new List<GameObject> { null };
+            texts.AddRange(new[] { ("TapAndHold", "Tap and hold"), ("KeepHolding", "Keep holding"), ("ReleaseNow", "Release now!"), ("Completed", "Completed!") }
+                .Select(x => Text(tutorialRoot, x.Item1, x.Item2, false).gameObject));
+            tutorial.Add<TutorialPrompt>("_Root", tutorialRoot, "_Texts", texts);
+        }
+    }
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Every test starts on a wiped engine and ends asserting that no script threw.
+public abstract class HostTest : IDisposable
+{
+    readonly string _SaveDir = Directory.CreateTempSubdirectory("tests-").FullName;
+
+    protected HostTest()
+    {
+        Host.Reset();
+        Host.ResourcesFolder = Path.Combine(T.Root, "src", "Resources");
+        Host.PersistentDataPath = _SaveDir;
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_SaveDir, true);
+        Assert.Empty(Host.Exceptions);
+    }
+}
+
+public static class T
+{
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    public static readonly string Root = Path.GetDirectoryName(Dir());
+
+    static string Dir([CallerFilePath] string file = "") => Path.GetDirectoryName(file);
+
+    // Loads a one-scene build list inside a frame, as the game loads its scenes; objects made in
+    // build get Awake/OnEnable after it returns, Start on the next step.
+    public static void Scene(Action build, string name = "T")
+    {
+        Host.RegisterScene(name, build);
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(name);
+        Host.Step(0);
+    }
+
+    public static void Steps(int n, float dt = 1 / 60f)
+    {
+        for (var i = 0; i < n; i++)
+        {
+            Host.Step(dt);
+        }
+    }
+
+    public static void Run(float seconds, float dt = 1 / 60f) => Steps(Mathf.CeilToInt(seconds / dt), dt);
+
+    public static GameObject Go(string name, GameObject parent = null, string tag = null, bool ui = false)
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+        }
+        if (tag != null)
+        {
+            go.tag = tag;
+        }
+        if (ui)
+        {
+            go.AddComponent<RectTransform>();
+        }
+        return go;
+    }
+
+    // Adds a component and sets its fields: name, value, name, value...
+    public static C Add<C>(this GameObject go, params object[] fields) where C : Component
+    {
+        var c = go.AddComponent<C>();
+        for (var i = 0; i < fields.Length; i += 2)
+        {
+            Set(c, (string)fields[i], fields[i + 1]);
+        }
+        return c;
+    }
+
+    public static Button Button(GameObject parent, string name) => Go(name, parent, ui: true).Add<Button>();
+
+    public static Text Text(GameObject parent, string name) => Go(name, parent, ui: true).Add<Text>();
+
+    // What the service stand-ins print while the action runs.
+    public static string Out(Action action)
+    {
+        var old = Console.Out;
+        var w = new StringWriter();
+        Console.SetOut(w);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(old);
+        }
+        return w.ToString();
+    }
+
+    // Presses a button as the event system would: only when it is active and interactable.
+    public static void Click(Button button) => button.OnPointerClick(null);
+
+    public static D Data<D>(string name) where D : ScriptableObject => Resources.Load<D>("Data/" + name);
+
+    public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+    public static V Get<V>(object target, string field) => (V)Field(target, field).GetValue(target);
+
+    static FieldInfo Field(object target, string field)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, All);
+            if (f != null)
+            {
+                return f;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}
+
+// A time server on a free loopback port: answers every ask with the body, or never answers.
+public sealed class TimeServer : IDisposable
+{
+    readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
+    readonly List<TcpClient> _Held = new List<TcpClient>();
+
+    public TimeServer(string body)
+    {
+        _Listener.Start();
+        Url = "http://127.0.0.1:" + ((IPEndPoint)_Listener.LocalEndpoint).Port + "/";
+        Task.Run(async () =>
+        {
+            try
+            {
+                while (true)
+                {
+                    var client = await _Listener.AcceptTcpClientAsync();
+                    lock (_Held)
+                    {
+                        _Held.Add(client);
+                    }
+                    if (body != null)
+                    {
+                        var stream = client.GetStream();
+                        var ask = await stream.ReadAsync(new byte[4096]); // read, not parsed
+                        var answer = "HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body;
+                        await stream.WriteAsync(Encoding.ASCII.GetBytes(answer));
+                        client.Close();
+                    }
+                }
+            }
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+            {
+                // The listener stopped.
+            }
+        });
+    }
+
+    public string Url { get; }
+
+    public void Dispose()
+    {
+        _Listener.Stop();
+        lock (_Held)
+        {
+            _Held.ForEach(x => x.Close());
+        }
+    }
+}

@@ -21,8 +21,8 @@ namespace Example
         public const float HalfWidth = 2.5f;
         private const float Wall = 0.2f;
 
-        /// <summary>Login bonus list and its items (scene references, not Resources paths).</summary>
-        public static GameObject LoginbonusUI, LoginbonusItemS, LoginbonusItemL, LoginbonusItemSkin;
+        /// <summary>Login bonus list and its items, achievement and skin items (scene references, not Resources paths).</summary>
+        public static GameObject LoginbonusUI, LoginbonusItemS, LoginbonusItemL, LoginbonusItemSkin, AchievementItem, SkinItem;
 
         public static void Register()
         {
@@ -46,11 +46,13 @@ namespace Example
             LoginbonusUI = Host.BuildPrefab("Host/LoginbonusUI", () =>
             {
                 var ui = Ui("LoginbonusUI", null);
-                Text(ui, "Title", "Daily bonus");
+                Text(ui, "Title").Key("Loginbonus_Title");
                 Ui("DailyBonusList", ui);
-                Button(ui, "ButtonClaim", "Claim");
+                Button(ui, "ButtonClaim").Key("Common_Claim");
                 return ui;
             });
+            AchievementItem = Host.BuildPrefab("Host/AchievementItem", Achievement);
+            SkinItem = Host.BuildPrefab("Host/SkinItem", Skin);
         }
 
         private static GameObject Road(string name)
@@ -136,13 +138,50 @@ namespace Example
             return go;
         }
 
+        /// <summary>An achievement: backgrounds and actions in AchievementStatus order (skip, skipped, claim, complete).</summary>
+        private static GameObject Achievement()
+        {
+            var go = Ui("Item", null);
+            var bg = go.AddComponent<Image>();
+            go.AddComponent<CanvasGroup>();
+            var no = Text(go, "No");
+            var condition = Text(go, "Condition");
+            var gauge = Ui("Gauge", go).AddComponent<Slider>();
+            var progress = Text(go, "Progress");
+            var reward = Text(Ui("Reward", go), "Coin");
+            var skip = Button(go, "Skip");
+            go.Add<UnityGame.App.Presenter.AchievementItem>("_Data", Data<DataAchievement>("Achievement"), "_ImageBg", bg, "_TextId", no, "_TextCommnet", condition,
+                "_SliderGauge", gauge, "_TextProgress", progress, "_TextRewardCoin", reward, "_TextSkipCoin", skip.GetComponentInChildren<Text>(),
+                "_Actions", new[] { skip.gameObject, Text(go, "Skipped").Key("Achievement_Skipped").gameObject,
+                    Button(go, "Claim").Key("Common_Claim").gameObject, Text(go, "Complete").Key("Achievement_Complete").gameObject },
+                "_SpritesBg", new[] { Blank("BgInProgress"), Blank("BgLocked"), Blank("BgDone"), Blank("BgComplete") });
+            return go;
+        }
+
+        /// <summary>A skin: thumbnail, lock, selected marker and the actions in SkinItem's order (buy, video, login bonus).</summary>
+        private static GameObject Skin()
+        {
+            var go = Ui("Item", null);
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            go.AddComponent<CanvasGroup>();
+            go.Add<UnityGame.App.Presenter.SkinItem>("_ImageThumbnail", Image(go, "Thumbnail"), "_Lock", Image(go, "Lock").gameObject,
+                "_Selected", Text(go, "Selected").Key("Skin_Selected").gameObject,
+                "_Actions", new[] { Button(go, "Buy").gameObject, Button(go, "Watch").gameObject, Button(go, "Loginbonus").Key("Skin_Loginbonus").gameObject },
+                "_MaterialLock", new Material(Shader.Find("UI/Lock")), "_LockColorCoin", new Color(0.2f, 0.2f, 0.2f), "_LockColorOther", new Color(0.4f, 0.4f, 0.6f));
+            return go;
+        }
+
         private static GameObject LoginbonusItem(string name, DataSkin dataSkin)
         {
             var go = Ui(name, null);
             go.AddComponent<Image>().sprite = Blank(name);
+            var day = Text(go, "Day");
+            var amount = Text(go, "Amount");
+            var check = Image(go, "Check");
+            Text(check.gameObject, "Mark", "✓");
             go.Add<LoginbonusItem>("_DataSkin", dataSkin, "_SpriteBgOff", Blank("BgOff"), "_SpriteBgOn", Blank("BgOn"),
-                "_TextDay", Text(go, "Day"), "_TextAmount", Text(go, "Amount"),
-                "_ImageCheck", Image(go, "Check"), "_ImageSkin", Image(go, "Skin"));
+                "_TextDay", day, "_TextAmount", amount, "_ImageCheck", check, "_ImageSkin", Image(go, "Skin"));
             Ui("Coin", go);
             return go;
         }

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Example
 {
     /// <summary>
-    /// The host program: Example &lt;script&gt; &lt;save folder&gt; [language] [--promotion].
+    /// The host program: Example &lt;script&gt; &lt;save folder&gt; [language] [--promotion] [--days-ahead N].
     /// </summary>
     public static class Program
     {
@@ -13,7 +13,7 @@ namespace Example
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Example <script> <save folder> [language] [--promotion]");
+                Console.Error.WriteLine("usage: Example <script> <save folder> [language] [--promotion] [--days-ahead N]");
                 return 2;
             }
             var language = SystemLanguage.English;
@@ -23,6 +23,11 @@ namespace Example
                 if (args[i] == "--promotion")
                 {
                     promotion = true;
+                }
+                else if (args[i] == "--days-ahead")
+                {
+                    // The local time server (our replacement for NICT) answers this machine's time plus N days.
+                    NictServer.DaysAhead = int.Parse(args[++i]);
                 }
                 else
                 {

@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityGame.App;
+using UnityGame.App.Effect;
 using UnityGame.App.Game;
 using UnityGame.App.Game.Player;
 using UnityGame.App.Manager;
@@ -187,11 +188,11 @@ namespace Example
             Poll();
         }
 
-        /// <summary>Clicks the first active button named so (its object name, the end of its path or its label), as a tap would.</summary>
+        /// <summary>Clicks the first active and enabled button named so (its object name, the end of its path or its label), as a tap would.</summary>
         public void Click(string name)
         {
             var button = Walk().Select(x => x.GetComponent<Button>())
-                .FirstOrDefault(x => x != null && x.gameObject.activeInHierarchy
+                .FirstOrDefault(x => x != null && x.isActiveAndEnabled
                     && (x.name == name || Path(x.transform).EndsWith("/" + name) || x.GetComponentInChildren<Text>()?.text == name));
             if (button == null)
             {
@@ -207,7 +208,10 @@ namespace Example
             button.OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
-        /// <summary>What a player sees: every active Text, TextMesh and Button, in hierarchy order.</summary>
+        /// <summary>
+        /// What a player sees: every active Text, TextMesh and Button, in hierarchy order; and the
+        /// localised images' sprites and the shine effects' sweep as their meshes hold it.
+        /// </summary>
         public List<string> Screen()
         {
             var lines = new List<string>();
@@ -227,6 +231,17 @@ namespace Example
                 if (mesh != null && !string.IsNullOrEmpty(mesh.text))
                 {
                     lines.Add($"{Path(go.transform)}: \"{mesh.text}\" (text mesh)");
+                }
+                if (go.GetComponent<ImageSetter>() != null)
+                {
+                    lines.Add($"{Path(go.transform)}: image {go.GetComponent<Image>().sprite?.name}");
+                }
+                // The sweep is the low 12 bits of the packed value (Shiny.PackToFloat).
+                var uv = go.GetComponent<ShinyUI>() != null ? go.GetComponent<Graphic>().builtVertices.Select(x => x.uv1).FirstOrDefault()
+                    : go.GetComponent<Shiny>() != null ? go.GetComponent<MeshFilter>().sharedMesh?.uv2?.FirstOrDefault() : null;
+                if (uv != null)
+                {
+                    lines.Add($"{Path(go.transform)}: shine at {((int)uv.Value.y & 4095) / 4095f:0.00}");
                 }
             }
             return lines;
@@ -367,6 +382,19 @@ namespace Example
             {
                 Log($"save: loaded from {Host.PersistentDataPath}: best {save.Score}, coins {save.Coin}, tutorial done {save.Config.IsTutorial}, guid {(save.Game.Guid.Length > 0 ? "set" : "none")}");
                 save.StreamCoin.Subscribe(x => Log($"coins: total {x}"));
+                _Watches.Add(("achievements", () => string.Join(", ", save.Game.Acievements.Select(x => $"#{x.ID} {x.Status} {x.Count}"))));
+                _Watches.Add(("skins", () => $"selected #{save.Game.SkinNo}; " + string.Join(", ", save.Game.Skins.Select(x => $"#{x.ID} {x.Status} {x.Count}"))));
+                _Watches.Add(("login bonus", () => $"count {save.Game.LoginbonusCount}, day {new DateTime(save.Game.LoginbonusTicks):yyyy-MM-dd}"));
+            }
+            var sound = SoundManager.Instance;
+            if (First(sound))
+            {
+                _Watches.Add(("sound", () => sound == null ? null : $"bgm {Build.Get(sound, "_IsBgm")}, se {Build.Get(sound, "_IsSe")} (saved bgm {save.Config.IsBgm}, se {save.Config.IsSe})"));
+            }
+            var scenes = UnityGame.App.Manager.SceneManager.Instance;
+            if (First(scenes))
+            {
+                ((IObservable<SceneParam>)Build.Get(scenes, "_StreamScene"))?.Subscribe(x => Log($"scene event: {x.Event} {x.Name}"));
             }
             var stage = UnityEngine.Object.FindObjectOfType<Stage>();
             var prov = UnityEngine.Object.FindObjectOfType<Provider>();
@@ -408,6 +436,12 @@ namespace Example
                 var name = popup.GetType().Name;
                 popup.OnOpen().Subscribe(_ => Log($"popup: {name} opened"));
                 popup.OnClose().Subscribe(_ => Log($"popup: {name} closed"));
+            }
+            foreach (var badge in UnityEngine.Object.FindObjectsOfType<AchievementBadge>().Cast<Component>()
+                .Concat(UnityEngine.Object.FindObjectsOfType<SkinBadge>()).Where(First))
+            {
+                var image = badge.GetComponent<Image>();
+                _Watches.Add(($"hud badge {badge.transform.parent.name}", () => image == null ? null : image.enabled ? "shown" : "hidden"));
             }
             foreach (var coins in UnityEngine.Object.FindObjectsOfType<CoinPresenter>().Where(First))
             {

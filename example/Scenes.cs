@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGame.App;
+using UnityGame.App.Effect;
 using UnityGame.App.Game;
 using UnityGame.App.Game.Effect;
 using UnityGame.App.Game.Player;
@@ -24,8 +25,8 @@ using Camera = UnityEngine.Camera;
 namespace Example
 {
     /// <summary>
-    /// The build list (0 Init, 1 Game), each scene built in code with what its scripts look up
-    /// (see /tmp/team/scene-survey.md).
+    /// The build list (0 Init, 1 Game, then Promotion, Achievement, Skin), each scene built in code
+    /// with what its scripts look up (see /tmp/team/scene-survey.md).
     /// </summary>
     public static class Scenes
     {
@@ -36,6 +37,8 @@ namespace Example
             Add("Init", Init);
             Add("Game", () => Game(false));
             Add("Promotion", () => Game(true));
+            Add("Achievement", Achievement);
+            Add("Skin", Skin);
         }
 
         /// <summary>The build list's scene names, in order.</summary>
@@ -75,17 +78,17 @@ namespace Example
             {
                 var gauge = Image(ui, "Gauge");
                 gauge.gameObject.AddComponent<Button>();
-                Text(gauge.gameObject, "Label", "Continue (video)");
+                Text(gauge.gameObject, "Label").Key("Continue_Video");
                 Set(c, "_DataGame", dataGame);
                 Set(c, "_ImageGauge", gauge);
-                Set(c, "_BtnCancel", Button(ui, "Skip", "No thanks"));
+                Set(c, "_BtnCancel", Button(ui, "Skip").Key("Continue_No"));
             });
             Popup<Result>(popups, (c, ui) =>
             {
-                Text(ui, "Title", "Coins");
+                Text(ui, "Title").Key("Result_Coins");
                 Set(c, "_TextGetCoin", Text(ui, "GetCoin"));
-                Set(c, "_BtnAds", Button(ui, "Video", "Double coins (video)"));
-                Set(c, "_BtnDecide", Button(ui, "Next", "Next"));
+                Set(c, "_BtnAds", Button(ui, "Video").Key("Result_Video"));
+                Set(c, "_BtnDecide", Button(ui, "Next").Key("Result_Next"));
                 Animator(ui, Controller(("ShowAds", 0.3f, "IsShowAds", null)));
             });
             Popup<MessagePopup>(popups, (c, ui) =>
@@ -97,47 +100,53 @@ namespace Example
             });
             Popup<SkinUnlock>(popups, (c, ui) =>
             {
-                Text(ui, "Title", "New skin");
+                Text(ui, "Title").Key("SkinUnlock_Title");
                 Set(c, "_DataSkin", dataSkin);
                 Set(c, "_ImageSkin", Image(ui, "Skin"));
-                Set(c, "_BtnDecide", Button(ui, "Ok", "OK"));
+                Set(c, "_BtnDecide", Button(ui, "Ok").Key("Common_Ok"));
             });
 
             // The scene root: camera, event system and the canvas with the HUD and the game's popups.
             // It comes before the stage so that its Start (the banner) runs before StagePromotion's.
-            var root = Obj("Game");
-            var cam = Obj("Main Camera", root, Tag.Camera);
+            var canvas = Root("Game", out var cam);
+            var root = canvas.transform.parent.gameObject;
+            cam.tag = Tag.Camera;
             cam.transform.position = new Vector3(0, 0, -10);
-            cam.AddComponent<Camera>().orthographicSize = 10;
+            cam.GetComponent<Camera>().orthographicSize = 10;
             cam.AddComponent<GameCamera>();
             cam.Add<BgColorChanger>("_DataLevel", dataLevel);
-            Obj("EventSystem", root).AddComponent<EventSystem>();
-            var canvas = Ui("Canvas", root);
-            canvas.AddComponent<Canvas>();
-            canvas.AddComponent<CanvasGroup>();
             Hud(canvas, dataGame, dataSkin);
             Popup<Top>(canvas, (c, ui) =>
             {
-                Text(ui, "Title", "DRIFT POST");
-                Set(c, "_BtnStart", Button(ui, "Start", "Tap to start"));
-                var achievement = Button(ui, "Achievement");
+                // The title: a localised logo image with a shine, a shining sprite and the title text.
+                var logo = Image(ui, "Logo");
+                logo.gameObject.Add<ImageSetter>("_Sprite_ja", Blank("Title_ja"), "_Sprite_en", Blank("Title_en"),
+                    "_Sprite_cn", Blank("Title_cn"), "_Sprite_tw", Blank("Title_tw"));
+                logo.gameObject.AddComponent<ShinyUI>();
+                var shine = Obj("Shine", ui);
+                shine.AddComponent<MeshFilter>();
+                shine.AddComponent<MeshRenderer>();
+                shine.Add<Shiny>("_MainTex", Blank("Shine"));
+                Text(ui, "Title").Key("Top_Title");
+                Set(c, "_BtnStart", Button(ui, "Start").Key("Top_Start"));
+                var achievement = Button(ui, "Achievement").Key("Top_Achievement");
                 Image(achievement.gameObject, "Badge").gameObject.AddComponent<AchievementBadge>();
                 Set(c, "_BtnAchievement", achievement);
-                var skin = Button(ui, "Skin");
+                var skin = Button(ui, "Skin").Key("Top_Skin");
                 Image(skin.gameObject, "Badge").gameObject.Add<SkinBadge>("_DataSkin", dataSkin);
                 Set(c, "_BtnSkin", skin);
-                Set(c, "_BtnRanking", Button(ui, "Ranking"));
+                Set(c, "_BtnRanking", Button(ui, "Ranking").Key("Top_Ranking"));
                 var sound = Button(ui, "Sound", "").gameObject;
-                sound.Add<SwitchUI>("_On", Text(sound, "On", "Sound ON").gameObject, "_Off", Text(sound, "Off", "Sound OFF").gameObject);
+                sound.Add<SwitchUI>("_On", Text(sound, "On").Key("Top_SoundOn").gameObject, "_Off", Text(sound, "Off").Key("Top_SoundOff").gameObject);
                 sound.AddComponent<SoundSetting>();
                 Animator(ui, Controller(("End", 0.3f, "IsEnd", null)));
             });
             Popup<ResultCommon>(canvas, (c, ui) =>
             {
                 Set(c, "_DataGame", dataGame);
-                Text(ui, "ScoreLabel", "Score");
+                Text(ui, "ScoreLabel").Key("Result_Score");
                 Set(c, "_TextScore", Text(ui, "Score"));
-                Text(ui, "BestLabel", "Best");
+                Text(ui, "BestLabel").Key("Result_Best");
                 Set(c, "_TextHighScore", Text(ui, "Best"));
             });
             Popup<ContinueCount>(canvas, (c, ui) => Set(c, "_Text", Text(ui, "Count")));
@@ -151,6 +160,8 @@ namespace Example
                 Set(c, "_PrefabItemSkin", Prefabs.LoginbonusItemSkin);
             });
             Obj("AdInterstitial", canvas).Add<UnityGame.App.Presenter.AdInterstitial>("_DataSystem", Data<DataSystem>("System"));
+            // The review question: nothing in the game starts it but its own Start, so it asks each time the scene loads.
+            Obj("Review", canvas).AddComponent<Review>();
             root.AddComponent<UnityGame.App.Scene.Game>();
             // The stage, its poolers and the player sit outside the scene root, so that showing
             // another scene (which switches the root's children off) leaves a run's state alone.
@@ -193,6 +204,62 @@ namespace Example
 
         }
 
+        /// <summary>The achievement list, shown over Game: back, the coin count and the items in a ScrollRect.</summary>
+        public static void Achievement()
+        {
+            var canvas = Root("Achievement", out _);
+            var back = Button(canvas, "Back").Key("Common_Back");
+            Coins(canvas);
+            canvas.transform.parent.gameObject.Add<UnityGame.App.Scene.Achievement>("_DataAchievement", Data<DataAchievement>("Achievement"),
+                "_BtnBack", back, "_PrefabItem", Prefabs.AchievementItem, "_Content", List(canvas));
+        }
+
+        /// <summary>The skin list, shown over Game: back, the coin count, random unlock and video buttons, the items in a ScrollRect.</summary>
+        public static void Skin()
+        {
+            var canvas = Root("Skin", out _);
+            var back = Button(canvas, "Back").Key("Common_Back");
+            Coins(canvas);
+            var play = Controller(("Play", 1f, null, "IsPlay"));
+            var random = Button(canvas, "UnlockRandom").Key("Skin_Random");
+            Animator(random.gameObject, play);
+            var video = Button(canvas, "AdsVideo").Key("Skin_Video");
+            Animator(video.gameObject, play);
+            canvas.transform.parent.gameObject.Add<UnityGame.App.Scene.Skin>("_DataSkin", Data<DataSkin>("Skin"), "_BtnBack", back,
+                "_PrefabItem", Prefabs.SkinItem, "_Content", List(canvas), "_BtnUnlockRandom", random, "_BtnAdsVideo", video,
+                "_TextUnlockRandomCost", Text(random.gameObject, "Cost"), "_TextAddAdsCoin", Text(video.gameObject, "Coins"));
+        }
+
+        /// <summary>A scene root as Scene.Base looks it up: a camera, an event system and a canvas with a CanvasGroup (returned).</summary>
+        private static GameObject Root(string name, out GameObject cam)
+        {
+            var root = Obj(name);
+            cam = Obj("Main Camera", root);
+            cam.AddComponent<Camera>();
+            Obj("EventSystem", root).AddComponent<EventSystem>();
+            var canvas = Ui("Canvas", root);
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasGroup>();
+            return canvas;
+        }
+
+        /// <summary>A ScrollRect "List" and its "Content", which is returned.</summary>
+        private static Transform List(GameObject parent)
+        {
+            var list = Ui("List", parent);
+            var content = Ui("Content", list);
+            list.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+            return content.transform;
+        }
+
+        /// <summary>The coin count: the icon coins fly to, the count and the parent of flying coins.</summary>
+        private static void Coins(GameObject parent)
+        {
+            var icon = Image(parent, "CoinIcon", Tag.Hud.Coin);
+            Text(parent, "Coins").gameObject.Add<CoinPresenter>("_Coin", icon.transform);
+            Ui("CoinFly", parent, Tag.UI.Coin);
+        }
+
         /// <summary>A popup: the component on an object whose child "UI" is what opens and closes.</summary>
         public static T Popup<T>(GameObject parent, Action<T, GameObject> fill) where T : UIBase
         {
@@ -232,15 +299,13 @@ namespace Example
         private static void Hud(GameObject canvas, DataGame dataGame, DataSkin dataSkin)
         {
             var hud = Ui("Hud", canvas, Tag.UI.Hud);
-            var icon = Image(hud, "CoinIcon", Tag.Hud.Coin);
-            Text(hud, "Coins").gameObject.Add<CoinPresenter>("_Coin", icon.transform);
-            Ui("CoinFly", hud, Tag.UI.Coin);
+            Coins(hud);
             var perfect = Ui("Perfect", hud);
             Text(perfect, "Text");
             perfect.Add<PerfectPresenter>("_DataGame", dataGame);
             var levelup = Ui("Levelup", hud);
             var levelupRoot = Ui("Root", levelup);
-            Text(levelupRoot, "Text", "LEVEL UP!");
+            Text(levelupRoot, "Text").Key("Game_Levelup");
             levelup.Add<LevelupPresenter>("_Root", levelupRoot);
             var tutorial = Ui("Tutorial", hud);
             var tutorialRoot = Ui("Root", tutorial, null, false);

@@ -1,7 +1,8 @@
 // Local replacement for the NICT time server (ntp-a1.nict.go.jp/cgi-bin/json): answers every HTTP
 // request on 127.0.0.1:<port> with this machine's current time as {"id": ..., "st": <Unix seconds>}.
 // Usage: NictServer [port]   (default 8123; 0 picks a free port). Prints the address it serves.
-// In-process (the example, tests): NictServer.Start(0) serves on a background thread and returns the port.
+// In-process (the example, tests): NictServer.Start(0) serves on a background thread and returns the port;
+// DaysAhead shifts the answer by whole days (the example's --days-ahead, for a later day's login bonus).
 using System;
 using System.Globalization;
 using System.IO;
@@ -13,6 +14,8 @@ using System.Threading.Tasks;
 
 public static class NictServer
 {
+    public static int DaysAhead { get; set; }
+
     public static void Main(string[] args)
     {
         var port = Start(args.Length > 0 ? int.Parse(args[0]) : 8123);
@@ -47,7 +50,7 @@ public static class NictServer
             var reader = new StreamReader(stream, Encoding.ASCII);
             while (!string.IsNullOrEmpty(reader.ReadLine())) { }
 
-            var st = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0).ToString("F3", CultureInfo.InvariantCulture);
+            var st = (DateTimeOffset.UtcNow.AddDays(DaysAhead).ToUnixTimeMilliseconds() / 1000.0).ToString("F3", CultureInfo.InvariantCulture);
             var body = $"{{\"id\": \"localhost\", \"st\": {st}}}";
             var head = $"HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n";
             var bytes = Encoding.ASCII.GetBytes(head + body);

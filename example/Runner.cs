@@ -122,8 +122,9 @@ namespace Example
                 System.Threading.Thread.Sleep(TimeSpan.FromSeconds(wait));
             }
             _FrameStart = _Clock.Elapsed.TotalSeconds;
-            Host.Step(Dt);
+            // The frame's own time, so that what happens during it carries its stamp.
             Now += Dt;
+            Host.Step(Dt);
             Poll();
         }
 
@@ -464,9 +465,9 @@ namespace Example
                 var marker = (GameObject)Build.Get(high, "_Marker");
                 _Watches.Add(("high-score marker", () => marker == null ? null : marker.activeInHierarchy ? "at " + P(marker.transform.position) : "hidden"));
             }
-            foreach (var count in UnityEngine.Object.FindObjectsOfType<ContinueCount>().Where(First))
+            // Keyed on its Text: the popup loop above has already seen the ContinueCount itself.
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<ContinueCount>().Select(x => (Text)Build.Get(x, "_Text")).Where(First))
             {
-                var text = (Text)Build.Get(count, "_Text");
                 _Watches.Add(("hud continue count", () => text == null ? null : text.gameObject.activeInHierarchy ? text.text : "(hidden)"));
             }
         }

@@ -165,6 +165,12 @@ namespace Example
             root.AddComponent<UnityGame.App.Scene.Game>();
             // The stage, its poolers and the player sit outside the scene root, so that showing
             // another scene (which switches the root's children off) leaves a run's state alone.
+            if (promotion)
+            {
+                // The player comes first here, so that StagePromotion's speed for the picked level is
+                // set after Mover's base speed when play starts.
+                Player(dataGame);
+            }
             var stage = Obj("Stage", null, Tag.Game.Stage);
             if (promotion)
             {
@@ -195,7 +201,10 @@ namespace Example
             Obj("PostPooler", null, Tag.Pooler.Post).AddComponent<PostPooler>();
             Obj("BgObjectPooler", null, Tag.Pooler.BgObject).AddComponent<BgObjectPooler>();
             Obj("CoinPooler", null, Tag.Pooler.Coin).AddComponent<CoinPooler>();
-            Player(dataGame);
+            if (!promotion)
+            {
+                Player(dataGame);
+            }
             Obj("Recorder").Add<Recorder>("_DataAchievement", Data<DataAchievement>("Achievement"));
             Obj("Analytics", null, Tag.Analytics).Add<Analytics>("_DataSkin", dataSkin);
             Obj("DateTime", null, Tag.DateTime).AddComponent<GetTimeFromNICT>();

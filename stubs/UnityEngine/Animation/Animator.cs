@@ -56,11 +56,6 @@ namespace UnityEngine
             return null;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return _Current == null ? new AnimatorStateInfo() : Info(_Current);
-        }
-
         // Runs once a frame from the host loop (after coroutines, before LateUpdate).
         internal static void StepAll(float deltaTime)
         {
@@ -85,7 +80,7 @@ namespace UnityEngine
         // Each animator works on its own copies of the controller's behaviours, as in Unity.
         private void Bind()
         {
-            var def = m_Controller == null ? null : m_Controller.Definition;
+            var def = m_Controller == null ? null : m_Controller;
             if (ReferenceEquals(def, _Bound)) return;
             _Bound = def;
             _Behaviours = null;
@@ -197,8 +192,6 @@ namespace UnityEngine
             return new AnimatorStateInfo
             {
                 Name = state.Name,
-                length = state.Length,
-                normalizedTime = state.Length > 0f ? _Time / state.Length : 0f,
             };
         }
     }

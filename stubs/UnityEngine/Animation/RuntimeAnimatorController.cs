@@ -23,29 +23,10 @@ namespace UnityEngine
         public Dictionary<string, string> Triggers = new Dictionary<string, string>();
         // A bool that names a state enters it while true (it then loops) and returns to the default state when false.
         public Dictionary<string, string> Bools = new Dictionary<string, string>();
-
-        internal virtual RuntimeAnimatorController Definition
-        {
-            get { return this; }
-        }
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        public AnimatorOverrideController() { }
-
-        public AnimatorOverrideController(RuntimeAnimatorController controller)
-        {
-            runtimeAnimatorController = controller;
-        }
-
-        // The states come from the overridden controller; only clips would differ, and there are none here.
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-
-        internal override RuntimeAnimatorController Definition
-        {
-            get { return runtimeAnimatorController != null ? runtimeAnimatorController.Definition : this; }
-        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -53,7 +34,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
@@ -62,9 +42,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string Name;
-
-        public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
 
         // Matches the state's name or its full path in the base layer.
         public bool IsName(string name)

@@ -18,12 +18,6 @@ namespace UnityEngine
             get { return _GameObject.transform; }
         }
 
-        public string tag
-        {
-            get { return _GameObject.tag; }
-            set { _GameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return _GameObject.tag == tag;
@@ -32,11 +26,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return _GameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _GameObject.GetComponent(type);
         }
 
         public T[] GetComponents<T>()

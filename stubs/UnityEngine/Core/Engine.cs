@@ -32,8 +32,6 @@ namespace UnityEngine
             get { return (float)s_Time; }
         }
 
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-
         public static float timeScale { get; set; } = 1f;
 
         public static int frameCount { get; internal set; }
@@ -52,7 +50,6 @@ namespace UnityEngine
             s_UnscaledTime = 0;
             deltaTime = 0f;
             unscaledDeltaTime = 0f;
-            fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -147,22 +144,12 @@ namespace UnityEngine
 
         public static ILogger unityLogger { get; } = new Logger();
 
-        public static bool isDebugBuild
-        {
-            get { return false; }
-        }
-
         public static void Log(object message)
         {
             Write(message);
         }
 
         public static void LogWarning(object message)
-        {
-            Write(message);
-        }
-
-        public static void LogError(object message)
         {
             Write(message);
         }

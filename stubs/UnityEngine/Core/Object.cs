@@ -31,11 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return _Id;
-        }
-
         public override int GetHashCode()
         {
             return _Id;
@@ -49,11 +44,6 @@ namespace UnityEngine
                 return false;
             }
             return this == o;
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
         }
 
         static bool IsAlive(Object o)

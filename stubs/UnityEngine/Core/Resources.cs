@@ -30,11 +30,6 @@ namespace UnityEngine
         {
             get { return _Text; }
         }
-
-        public override string ToString()
-        {
-            return _Text;
-        }
     }
 
     public static class Resources

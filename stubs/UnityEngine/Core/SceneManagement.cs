@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneData
     {
         internal string Name;
-        internal int BuildIndex;
         internal bool IsLoaded = true;
     }
 
@@ -31,19 +30,9 @@ namespace UnityEngine.SceneManagement
             get { return _Data?.Name; }
         }
 
-        public int buildIndex
-        {
-            get { return _Data == null ? -1 : _Data.BuildIndex; }
-        }
-
         public bool isLoaded
         {
             get { return _Data != null && _Data.IsLoaded; }
-        }
-
-        public bool IsValid()
-        {
-            return _Data != null;
         }
 
         public GameObject[] GetRootGameObjects()
@@ -70,7 +59,7 @@ namespace UnityEngine.SceneManagement
 
         internal static SceneData DontDestroyScene
         {
-            get { return s_DontDestroy ?? (s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1 }); }
+            get { return s_DontDestroy ?? (s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad" }); }
         }
 
         // Objects made while a builder runs join its scene; otherwise the active one (an untitled scene if none).
@@ -84,7 +73,7 @@ namespace UnityEngine.SceneManagement
                 }
                 if (s_Active == null)
                 {
-                    s_Active = new SceneData { Name = "", BuildIndex = -1 };
+                    s_Active = new SceneData { Name = "" };
                     s_Loaded.Add(s_Active);
                 }
                 return s_Active;
@@ -94,11 +83,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount
         {
             get { return s_Loaded.Count; }
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(s_Active);
         }
 
         public static Scene GetSceneByName(string name)
@@ -187,7 +171,7 @@ namespace UnityEngine.SceneManagement
                     Unload(s);
                 }
             }
-            var data = new SceneData { Name = Host.s_Scenes[index].Name, BuildIndex = index };
+            var data = new SceneData { Name = Host.s_Scenes[index].Name };
             s_Loaded.Add(data);
             if (mode == LoadSceneMode.Single || s_Active == null)
             {

@@ -46,36 +46,9 @@ namespace UnityEngine
             set { _LocalRotation = _Parent is null ? value : Quaternion.Inverse(_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return _LocalRotation.eulerAngles; }
-            set { _LocalRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _Parent is null ? _LocalScale : Mul(_Parent.lossyScale, _LocalScale); }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -90,15 +63,9 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
         public Transform parent
         {
             get { return _Parent; }
-            set { SetParent(value, true); }
         }
 
         public Transform root
@@ -254,13 +221,6 @@ namespace UnityEngine
 
         internal RectTransform()
         {
-        }
-
-        // The anchors are taken to meet at the parent's pivot, so the anchored position is the local x, y.
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
         public Rect rect

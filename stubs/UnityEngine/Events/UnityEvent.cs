@@ -26,11 +26,6 @@ namespace UnityEngine.Events
             _Listeners?.RemoveAll(x => Equals(x, call));
         }
 
-        public void RemoveAllListeners()
-        {
-            _Listeners?.Clear();
-        }
-
         // A snapshot, so listeners added or removed while invoking take effect from the next call.
         protected Delegate[] Calls()
         {
@@ -65,10 +60,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> call in Calls()) call(arg0, arg1);
-        }
     }
 
     [Serializable]
@@ -76,10 +67,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (UnityAction<T0, T1, T2> call in Calls()) call(arg0, arg1, arg2);
-        }
     }
 
     [Serializable]
@@ -87,9 +74,5 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (UnityAction<T0, T1, T2, T3> call in Calls()) call(arg0, arg1, arg2, arg3);
-        }
     }
 }

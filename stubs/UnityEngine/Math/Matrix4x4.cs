@@ -1,24 +1,15 @@
 // Part of the plain Unity engine stand-in: Matrix4x4, a column-major 4x4 float matrix as Unity defines it.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
     [Serializable]
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         public float m00, m10, m20, m30;
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
-
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
 
         public float this[int row, int column]
         {
@@ -53,25 +44,7 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero => new Matrix4x4();
         public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
-        public bool isIdentity => this == identity;
-
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-        }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) => this = TRS(pos, q, s);
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -88,92 +61,6 @@ namespace UnityEngine
         }
 
         public static Matrix4x4 Translate(Vector3 vector) => TRS(vector, Quaternion.identity, Vector3.one);
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
-        public static Matrix4x4 Scale(Vector3 vector) => TRS(Vector3.zero, Quaternion.identity, vector);
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            var x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            var y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            var z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            var w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-            return new Vector3(x * w, y * w, z * w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(
-                m00 * p.x + m01 * p.y + m02 * p.z + m03,
-                m10 * p.x + m11 * p.y + m12 * p.z + m13,
-                m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
-        public Matrix4x4 transpose => Transpose(this);
-
-        public static Matrix4x4 Transpose(Matrix4x4 m)
-        {
-            var r = new Matrix4x4();
-            for (var row = 0; row < 4; row++)
-                for (var col = 0; col < 4; col++)
-                    r[row, col] = m[col, row];
-            return r;
-        }
-
-        public float determinant => (float)Determinant(this, out _);
-
-        public Matrix4x4 inverse => Inverse(this);
-
-        // A matrix that cannot be inverted gives the zero matrix.
-        public static Matrix4x4 Inverse(Matrix4x4 m)
-        {
-            var det = Determinant(m, out var adj);
-            var r = new Matrix4x4();
-            if (det == 0.0 || double.IsNaN(det)) return r;
-            for (var i = 0; i < 16; i++) r[i] = (float)(adj[i] / det);
-            return r;
-        }
-
-        // Determinant by cofactor expansion; adj receives the adjugate (index = row + column * 4).
-        static double Determinant(Matrix4x4 m, out double[] adj)
-        {
-            var a = new double[16];
-            for (var i = 0; i < 16; i++) a[i] = m[i];
-            adj = new double[16];
-            for (var row = 0; row < 4; row++)
-            {
-                for (var col = 0; col < 4; col++)
-                {
-                    // Cofactor C(row, col) goes to adj(col, row).
-                    var minor = new double[9];
-                    var k = 0;
-                    for (var c = 0; c < 4; c++)
-                    {
-                        if (c == col) continue;
-                        for (var r = 0; r < 4; r++)
-                        {
-                            if (r == row) continue;
-                            minor[k++] = a[r + c * 4];
-                        }
-                    }
-                    // minor is 3x3 column-major.
-                    var d3 = minor[0] * (minor[4] * minor[8] - minor[7] * minor[5])
-                           - minor[3] * (minor[1] * minor[8] - minor[7] * minor[2])
-                           + minor[6] * (minor[1] * minor[5] - minor[4] * minor[2]);
-                    adj[col + row * 4] = ((row + col) % 2 == 0 ? 1 : -1) * d3;
-                }
-            }
-            double det = 0;
-            for (var col = 0; col < 4; col++) det += a[0 + col * 4] * adj[col + 0 * 4];
-            return det;
-        }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
@@ -191,25 +78,6 @@ namespace UnityEngine
                 lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
                 lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
                 lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
-        }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-            => lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1) && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !(lhs == rhs);
-
-        public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
-        public bool Equals(Matrix4x4 other)
-            => GetColumn(0).Equals(other.GetColumn(0)) && GetColumn(1).Equals(other.GetColumn(1)) && GetColumn(2).Equals(other.GetColumn(2)) && GetColumn(3).Equals(other.GetColumn(3));
-        public override int GetHashCode()
-            => GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
-
-        public override string ToString()
-        {
-            var c = CultureInfo.InvariantCulture;
-            var s = "";
-            for (var row = 0; row < 4; row++)
-                s += string.Format(c, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[row, 0], this[row, 1], this[row, 2], this[row, 3]);
-            return s;
         }
     }
 }

@@ -4,7 +4,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         [SerializeField] private bool m_IsTrigger;
-        [SerializeField] private Vector2 m_Offset;
 
         public bool isTrigger
         {
@@ -12,23 +11,14 @@ namespace UnityEngine
             set { m_IsTrigger = value; }
         }
 
-        public Vector2 offset
-        {
-            get { return m_Offset; }
-            set { m_Offset = value; }
-        }
-
         public Rigidbody2D attachedRigidbody
         {
             get { return GetComponentInParent<Rigidbody2D>(); }
         }
 
-        // The offset follows the transform's scale and rotation.
         internal Vector2 WorldCenter()
         {
-            var t = transform;
-            var s = t.lossyScale;
-            var p = t.position + t.rotation * new Vector3(m_Offset.x * s.x, m_Offset.y * s.y, 0f);
+            var p = transform.position;
             return new Vector2(p.x, p.y);
         }
 
@@ -84,7 +74,6 @@ namespace UnityEngine
                 var p = transform.position;
                 return new Vector2(p.x, p.y);
             }
-            set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
         }
     }
 

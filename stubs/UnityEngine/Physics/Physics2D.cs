@@ -8,18 +8,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
-        public float distance { get; internal set; }
-
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
-
-        public static implicit operator bool(RaycastHit2D hit)
-        {
-            return hit.collider != null;
-        }
     }
 
     public static class Physics2D
@@ -95,10 +83,9 @@ namespace UnityEngine
             foreach (var c in LiveColliders(layerMask))
             {
                 float t;
-                Vector2 normal;
-                if (!c.WorldShape().Segment(from, delta, out t, out normal) || t >= bestT) continue;
+                if (!c.WorldShape().Segment(from, delta, out t) || t >= bestT) continue;
                 bestT = t;
-                best = new RaycastHit2D { collider = c, point = from + delta * t, normal = normal, distance = delta.magnitude * t };
+                best = new RaycastHit2D { collider = c, point = from + delta * t };
             }
             return best;
         }

@@ -15,13 +15,11 @@ namespace UnityEngine
         public Vector3 origin
         {
             get { return _Origin; }
-            set { _Origin = value; }
         }
 
         public Vector3 direction
         {
             get { return _Direction; }
-            set { _Direction = value.normalized; }
         }
     }
 }

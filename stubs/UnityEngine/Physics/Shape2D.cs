@@ -58,25 +58,18 @@ namespace UnityEngine
             return Mathf.Abs(Vector2.Dot(b._Center - a._Center, n)) > ra + rb;
         }
 
-        // The first point where the segment from + t * delta (t in 0..1) meets the shape; a start inside hits at t = 0
-        // with the normal against the direction.
-        public bool Segment(Vector2 from, Vector2 delta, out float t, out Vector2 normal)
+        // The first point where the segment from + t * delta (t in 0..1) meets the shape; a start inside hits at t = 0.
+        public bool Segment(Vector2 from, Vector2 delta, out float t)
         {
             t = 0f;
-            normal = Vector2.zero;
-            if (Contains(from))
-            {
-                normal = delta.sqrMagnitude > 0f ? -delta.normalized : Vector2.zero;
-                return true;
-            }
+            if (Contains(from)) return true;
             if (delta.sqrMagnitude == 0f) return false;
-            return _IsCircle ? SegmentCircle(from, delta, out t, out normal) : SegmentBox(from, delta, out t, out normal);
+            return _IsCircle ? SegmentCircle(from, delta, out t) : SegmentBox(from, delta, out t);
         }
 
-        private bool SegmentCircle(Vector2 from, Vector2 delta, out float t, out Vector2 normal)
+        private bool SegmentCircle(Vector2 from, Vector2 delta, out float t)
         {
             t = 0f;
-            normal = Vector2.zero;
             var f = from - _Center;
             var a = Vector2.Dot(delta, delta);
             var b = 2f * Vector2.Dot(f, delta);
@@ -85,14 +78,12 @@ namespace UnityEngine
             if (disc < 0f) return false;
             t = (-b - Mathf.Sqrt(disc)) / (2f * a);
             if (t < 0f || t > 1f) return false;
-            normal = (from + delta * t - _Center).normalized;
             return true;
         }
 
-        private bool SegmentBox(Vector2 from, Vector2 delta, out float t, out Vector2 normal)
+        private bool SegmentBox(Vector2 from, Vector2 delta, out float t)
         {
             t = 0f;
-            normal = Vector2.zero;
             var p = ToLocal(from);
             var d = new Vector2(Vector2.Dot(delta, _AxisX), Vector2.Dot(delta, _AxisY));
             var tMin = 0f;
@@ -115,12 +106,7 @@ namespace UnityEngine
                     t1 = t2;
                     t2 = tmp;
                 }
-                if (t1 > tMin)
-                {
-                    tMin = t1;
-                    var axis = i == 0 ? _AxisX : _AxisY;
-                    normal = di > 0f ? -axis : axis;
-                }
+                if (t1 > tMin) tMin = t1;
                 tMax = Mathf.Min(tMax, t2);
                 if (tMin > tMax) return false;
             }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public bool interactable
         {
             get { return m_Interactable; }
-            set { m_Interactable = value; }
         }
     }
 }

@@ -122,10 +122,7 @@ namespace UnityEngine
     {
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
-
-        public Shader shader { get; set; }
     }
 
     public sealed class MaterialPropertyBlock

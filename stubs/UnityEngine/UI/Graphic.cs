@@ -155,7 +155,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_FontSize = 14;
 
         public virtual string text
         {
@@ -165,17 +164,6 @@ namespace UnityEngine.UI
                 var v = value ?? "";
                 if (m_Text == v) return;
                 m_Text = v;
-                SetVerticesDirty();
-            }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set
-            {
-                if (m_FontSize == value) return;
-                m_FontSize = value;
                 SetVerticesDirty();
             }
         }

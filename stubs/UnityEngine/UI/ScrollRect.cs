@@ -23,18 +23,11 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition
         {
             get { return m_NormalizedPosition; }
-            set
-            {
-                if (m_NormalizedPosition == value) return;
-                m_NormalizedPosition = value;
-                m_OnValueChanged.Invoke(value);
-            }
         }
 
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
     }
 }

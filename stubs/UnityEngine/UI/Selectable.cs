@@ -40,7 +40,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -61,12 +60,6 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
         }
     }
 
@@ -95,7 +88,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
     }
 
@@ -110,19 +102,11 @@ namespace UnityEngine.UI
         public float value
         {
             get { return m_Value; }
-            set
-            {
-                var v = Mathf.Clamp01(value);
-                if (m_Value == v) return;
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
-            }
         }
 
         public ScrollEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
     }
 
@@ -137,18 +121,11 @@ namespace UnityEngine.UI
         public int value
         {
             get { return m_Value; }
-            set
-            {
-                if (m_Value == value) return;
-                m_Value = value;
-                m_OnValueChanged.Invoke(value);
-            }
         }
 
         public DropdownEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
     }
 
@@ -167,25 +144,16 @@ namespace UnityEngine.UI
         public string text
         {
             get { return m_Text; }
-            set
-            {
-                var v = value ?? "";
-                if (m_Text == v) return;
-                m_Text = v;
-                m_OnValueChanged.Invoke(v);
-            }
         }
 
         public SubmitEvent onEndEdit
         {
             get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
         }
 
         public OnChangeEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGame.App.Effect;
@@ -16,7 +17,7 @@ public class EffectTests : HostTest
         MeshFilter filter = null;
         T.Scene(() =>
         {
-            var go = T.Go("Shine");
+            var go = Build.Obj("Shine");
             go.Add<MeshRenderer>();
             filter = go.Add<MeshFilter>();
             var sprite = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f), 4f);
@@ -42,7 +43,7 @@ public class EffectTests : HostTest
         Image image = null;
         T.Scene(() =>
         {
-            image = T.Go("Shine", ui: true).Add<Image>();
+            image = Build.Ui("Shine", null).Add<Image>();
             image.gameObject.Add<ShinyUI>("_Speed", 2f, "_Interval", 1f, "_Width", 1f, "_Softness", 1f, "_Brightness", 1f, "_Highlight", 1f);
         });
         Host.Step(0);

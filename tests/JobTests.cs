@@ -314,18 +314,18 @@ public class StageQueueTests : HostTest
         Stage stage = null;
         T.Scene(() =>
         {
-            T.Go("Save").Add<SaveManager>();
-            T.Go("Player", tag: "Player");
-            stage = T.Go("Stage", tag: "Game/Stage").Add<Stage>("_DataLevel", levels, "_DataStage", T.Data<DataStage>("Stage"), "_DataStageFixed", T.Data<DataStage>("StageFixed"),
-                "_DataBgObject", T.Data<DataBgObject>("BgObject"), "_DataBgObjectFixed", T.Data<DataBgObject>("BgObjectFixed"));
-            T.Go("P", tag: "Pooler/RoadStraight").Add<RoadStraightPooler>();
-            T.Go("P", tag: "Pooler/RoadCurveL").Add<RoadCurveLPooler>();
-            T.Go("P", tag: "Pooler/RoadCurveS").Add<RoadCurveSPooler>();
-            T.Go("P", tag: "Pooler/RoadCurvePoint").Add<RoadCurvePointPooler>();
-            T.Go("P", tag: "Pooler/RoadLevelup").Add<RoadLevelupPooler>();
-            T.Go("P", tag: "Pooler/Post").Add<PostPooler>();
-            T.Go("P", tag: "Pooler/BgObject").Add<BgObjectPooler>();
-            T.Go("P", tag: "Pooler/Coin").Add<CoinPooler>();
+            Build.Obj("Save").Add<SaveManager>();
+            Build.Obj("Player", tag: "Player");
+            stage = Build.Obj("Stage", tag: "Game/Stage").Add<Stage>("_DataLevel", levels, "_DataStage", Build.Data<DataStage>("Stage"), "_DataStageFixed", Build.Data<DataStage>("StageFixed"),
+                "_DataBgObject", Build.Data<DataBgObject>("BgObject"), "_DataBgObjectFixed", Build.Data<DataBgObject>("BgObjectFixed"));
+            Build.Obj("P", tag: "Pooler/RoadStraight").Add<RoadStraightPooler>();
+            Build.Obj("P", tag: "Pooler/RoadCurveL").Add<RoadCurveLPooler>();
+            Build.Obj("P", tag: "Pooler/RoadCurveS").Add<RoadCurveSPooler>();
+            Build.Obj("P", tag: "Pooler/RoadCurvePoint").Add<RoadCurvePointPooler>();
+            Build.Obj("P", tag: "Pooler/RoadLevelup").Add<RoadLevelupPooler>();
+            Build.Obj("P", tag: "Pooler/Post").Add<PostPooler>();
+            Build.Obj("P", tag: "Pooler/BgObject").Add<BgObjectPooler>();
+            Build.Obj("P", tag: "Pooler/Coin").Add<CoinPooler>();
         });
         Host.Step(0);
         // Start has queued the first section; the tutorial is done before the next level's.

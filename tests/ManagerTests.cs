@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Example;
 using UniRx;
 using UnityEngine;
 using UnityGame.App.Game.Define;
@@ -16,7 +17,7 @@ public class ManagerTests : HostTest
     public void DevelopSystem_NotifiesOnlyWhenAskedAndRemovesItsObjectOnWaking()
     {
         DevelopSystem dev = null;
-        T.Scene(() => dev = T.Go("Develop").Add<DevelopSystem>());
+        T.Scene(() => dev = Build.Obj("Develop").Add<DevelopSystem>());
         var seen = new List<int>();
         using (dev.GetEventChangeValue(Id.HudOff).Subscribe(seen.Add))
         {
@@ -35,7 +36,7 @@ public class ManagerTests : HostTest
     public void GameController_GoesInitGameThenGameoverAfterFiveSeconds()
     {
         GameController gc = null;
-        T.Scene(() => gc = T.Go("Game").Add<GameController>());
+        T.Scene(() => gc = Build.Obj("Game").Add<GameController>());
         var seen = new List<GameStatus>();
         gc.StreamStatus.Subscribe(seen.Add);
         T.Steps(6);
@@ -52,7 +53,7 @@ public class ManagerTests : HostTest
         IdentificationManager id = null;
         T.Scene(() =>
         {
-            var go = T.Go("Managers");
+            var go = Build.Obj("Managers");
             go.Add<GameController>();
             id = go.Add<IdentificationManager>();
         });
@@ -70,10 +71,10 @@ public class ManagerTests : HostTest
         GameController gc = null;
         T.Scene(() =>
         {
-            var go = T.Go("Managers");
+            var go = Build.Obj("Managers");
             save = go.Add<SaveManager>();
             gc = go.Add<GameController>();
-            go.Add<AdInterstitial>("_DataSystem", T.Data<DataSystem>("System"));
+            go.Add<AdInterstitial>("_DataSystem", Build.Data<DataSystem>("System"));
         });
         Host.Step(0);
         int Shows(int gameovers) => Regex.Matches(T.Out(() =>

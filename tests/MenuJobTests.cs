@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGame.App.Manager;
@@ -230,7 +231,7 @@ public class MenuJobTests : RunnerTest
         Boot(promotion: true);
         Until(() => List("PromotionUI/").Length > 0, 1);
         Assert.Equal(": button|Label: \"Level 1\"|: button|Label: \"Level 2\"", List("PromotionUI/"));
-        Assert.All(T.Data<DataSkin>("Skin").Skins, x => Assert.Contains(Save.Game.Skins, y => y.ID == x.ID && y.Status == SkinStatus.Done));
+        Assert.All(Build.Data<DataSkin>("Skin").Skins, x => Assert.Contains(Save.Game.Skins, y => y.ID == x.ID && y.Status == SkinStatus.Done));
         Assert.EndsWith("[AdBanner] Hide", Log.Split('\n').Last(x => x.StartsWith("[AdBanner]")).Trim());
         Tap("Level 2");
         Until(() => Shown<Top>(), 1);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Example;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,31 +24,31 @@ public class PopupTests : HostTest
 
     void Managers()
     {
-        _Stage = T.Go("Stage", tag: "Game/Stage").Add<Stage>();
+        _Stage = Build.Obj("Stage", tag: "Game/Stage").Add<Stage>();
         _Stage.enabled = false;
-        _Save = T.Go("Save").Add<SaveManager>();
-        _Popups = T.Go("UIManager");
+        _Save = Build.Obj("Save").Add<SaveManager>();
+        _Popups = Build.Obj("UIManager");
         _Popups.Add<UIManager>();
     }
 
     P Popup<P>(Func<GameObject, object[]> fields = null) where P : UIBase
     {
-        var go = T.Go(typeof(P).Name, _Popups, ui: true);
-        var ui = T.Go("UI", go, ui: true);
+        var go = Build.Ui(typeof(P).Name, _Popups);
+        var ui = Build.Ui("UI", go);
         var all = new List<object> { "_UI", ui };
         all.AddRange(fields?.Invoke(ui) ?? new object[0]);
         return go.Add<P>(all.ToArray());
     }
 
-    Result ResultPopup() => Popup<Result>(ui => new object[] { "_BtnDecide", T.Button(ui, "Decide"), "_BtnAds", T.Button(ui, "Ads"), "_TextGetCoin", T.Text(ui, "Coin") });
+    Result ResultPopup() => Popup<Result>(ui => new object[] { "_BtnDecide", Build.Button(ui, "Decide"), "_BtnAds", Build.Button(ui, "Ads"), "_TextGetCoin", Build.Text(ui, "Coin") });
 
     Continue ContinuePopup()
     {
         return Popup<Continue>(ui =>
         {
-            var gauge = T.Go("Gauge", ui, ui: true);
+            var gauge = Build.Ui("Gauge", ui);
             gauge.Add<Button>();
-            return new object[] { "_DataGame", T.Data<DataGame>("Game"), "_ImageGauge", gauge.Add<Image>() };
+            return new object[] { "_DataGame", Build.Data<DataGame>("Game"), "_ImageGauge", gauge.Add<Image>() };
         });
     }
 
@@ -116,7 +117,7 @@ public class PopupTests : HostTest
         T.Scene(() =>
         {
             Managers();
-            common = Popup<ResultCommon>(ui => new object[] { "_DataGame", T.Data<DataGame>("Game"), "_TextScore", T.Text(ui, "Score"), "_TextHighScore", T.Text(ui, "High") });
+            common = Popup<ResultCommon>(ui => new object[] { "_DataGame", Build.Data<DataGame>("Game"), "_TextScore", Build.Text(ui, "Score"), "_TextHighScore", Build.Text(ui, "High") });
             cont = ContinuePopup();
             result = ResultPopup();
         });
@@ -162,26 +163,26 @@ public class PopupTests : HostTest
         GetTimeFromNICT.Url = server.Url;
         Loginbonus bonus = null;
         var answered = false;
-        void Build()
+        void Make()
         {
             Managers();
-            T.Go("Time", tag: "DateTime").Add<GetTimeFromNICT>().OnStream().Where(x => x != null).Subscribe(_ => answered = true);
-            T.Go("CoinParent", tag: "UI/Coin");
+            Build.Obj("Time", tag: "DateTime").Add<GetTimeFromNICT>().OnStream().Where(x => x != null).Subscribe(_ => answered = true);
+            Build.Obj("CoinParent", tag: "UI/Coin");
             bonus = Popup<Loginbonus>(ui => new object[]
             {
-                "_DataLoginbonus", T.Data<DataLoginbonus>("Loginbonus"), "_DataSkin", T.Data<DataSkin>("Skin"),
+                "_DataLoginbonus", Build.Data<DataLoginbonus>("Loginbonus"), "_DataSkin", Build.Data<DataSkin>("Skin"),
                 "_PrefabUI", Host.BuildPrefab("Test/LoginbonusUI", () =>
                 {
-                    var p = T.Go("LoginbonusUI", ui: true);
-                    T.Go("DailyBonusList", p, ui: true);
-                    T.Button(p, "ButtonClaim");
+                    var p = Build.Ui("LoginbonusUI", null);
+                    Build.Ui("DailyBonusList", p);
+                    Build.Button(p, "ButtonClaim");
                     return p;
                 }),
                 "_PrefabItemS", Item("Test/ItemS"), "_PrefabItemL", Item("Test/ItemL"), "_PrefabItemSkin", Item("Test/ItemSkin"),
             });
         }
-        Host.BuildPrefab("UI/CoinUI", () => T.Go("CoinUI", ui: true));
-        T.Scene(Build);
+        Host.BuildPrefab("UI/CoinUI", () => Build.Ui("CoinUI", null));
+        T.Scene(Make);
         _Save.Game.LoginbonusTicks = DateTime.Now.AddDays(-1).Ticks;
         _Save.Game.LoginbonusCount = 4;
         // The login skin is owned, so the last day pays coins.
@@ -200,7 +201,7 @@ public class PopupTests : HostTest
         Assert.False(Shown(bonus));
 
         answered = false;
-        T.Scene(Build, "Again");
+        T.Scene(Make, "Again");
         Assert.Equal(100, _Save.Coin);
         Wait(() => answered);
         T.Steps(5);
@@ -211,11 +212,11 @@ public class PopupTests : HostTest
     {
         return Host.BuildPrefab(path, () =>
         {
-            var go = T.Go("Item", ui: true);
+            var go = Build.Ui("Item", null);
             go.Add<Image>();
-            T.Go("Coin", go, ui: true);
-            var check = T.Go("Check", go, ui: true).Add<Image>();
-            go.Add<LoginbonusItem>("_DataSkin", T.Data<DataSkin>("Skin"), "_TextDay", T.Text(go, "Day"), "_TextAmount", T.Text(go, "Amount"), "_ImageCheck", check, "_ImageSkin", check);
+            Build.Ui("Coin", go);
+            var check = Build.Ui("Check", go).Add<Image>();
+            go.Add<LoginbonusItem>("_DataSkin", Build.Data<DataSkin>("Skin"), "_TextDay", Build.Text(go, "Day"), "_TextAmount", Build.Text(go, "Amount"), "_ImageCheck", check, "_ImageSkin", check);
             return go;
         });
     }

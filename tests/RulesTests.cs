@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Example;
 using UniRx;
 using UnityEngine;
 using UnityGame.App.Game;
@@ -24,10 +25,10 @@ public class RulesTests : HostTest
     {
         T.Scene(() =>
         {
-            _Stage = T.Go("Stage", tag: "Game/Stage").Add<Stage>();
+            _Stage = Build.Obj("Stage", tag: "Game/Stage").Add<Stage>();
             _Stage.enabled = false;
-            _Player = T.Go("Player", tag: "Player").Add<Provider>();
-            _Save = T.Go("Save").Add<SaveManager>();
+            _Player = Build.Obj("Player", tag: "Player").Add<Provider>();
+            _Save = Build.Obj("Save").Add<SaveManager>();
             more?.Invoke();
         });
         Host.Step(0);
@@ -37,7 +38,7 @@ public class RulesTests : HostTest
     {
         var data = ScriptableObject.CreateInstance<DataAchievement>();
         data.Achievements = list.Select((x, i) => new AchievementParam { ID = i + 1, Type = x.Type, Amount = x.Amount }).ToList();
-        Managers(() => T.Go("Recorder").Add<Recorder>("_DataAchievement", data));
+        Managers(() => Build.Obj("Recorder").Add<Recorder>("_DataAchievement", data));
     }
 
     void Play(string run)
@@ -155,12 +156,12 @@ public class RulesTests : HostTest
     {
         Host.BuildPrefab("Game/Coin", () =>
         {
-            var go = T.Go("Coin");
-            go.Add<Coin>("_Fever", T.Go("Fever", go));
+            var go = Build.Obj("Coin");
+            go.Add<Coin>("_Fever", Build.Obj("Fever", go));
             return go;
         });
         CoinPooler pooler = null;
-        T.Scene(() => pooler = T.Go("Pooler").Add<CoinPooler>());
+        T.Scene(() => pooler = Build.Obj("Pooler").Add<CoinPooler>());
         Host.Step(0);
         Coin Next() => pooler.Activate(c => new CoinInfo());
 
@@ -186,7 +187,7 @@ public class RulesTests : HostTest
         using var server = new TimeServer(null);
         GetTimeFromNICT.Url = server.Url;
         GetTimeFromNICT time = null;
-        T.Scene(() => time = T.Go("Time").Add<GetTimeFromNICT>());
+        T.Scene(() => time = Build.Obj("Time").Add<GetTimeFromNICT>());
         GetTimeFromNICT.DateTime answer = null;
         time.OnStream().Subscribe(x => answer = x);
         var frames = Time.frameCount;

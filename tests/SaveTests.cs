@@ -1,6 +1,7 @@
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using Example;
 using UniRx;
 using UnityEngine;
 using UnityGame.App.Manager;
@@ -11,7 +12,7 @@ public class SaveTests : HostTest
     static SaveManager Load(string scene = "T")
     {
         SaveManager save = null;
-        T.Scene(() => save = T.Go("Save").Add<SaveManager>(), scene);
+        T.Scene(() => save = Build.Obj("Save").Add<SaveManager>(), scene);
         return save;
     }
 

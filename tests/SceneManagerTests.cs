@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Example;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -18,9 +19,9 @@ public class SceneManagerTests : HostTest
 
     static GameObject SceneRoot(out EventSystem input)
     {
-        var root = T.Go("Root");
-        T.Go("Camera", root).Add<Camera>();
-        input = T.Go("Input", root).Add<EventSystem>();
+        var root = Build.Obj("Root");
+        Build.Obj("Camera", root).Add<Camera>();
+        input = Build.Obj("Input", root).Add<EventSystem>();
         return root;
     }
 
@@ -29,12 +30,12 @@ public class SceneManagerTests : HostTest
         Host.RegisterScene("Sub", () =>
         {
             var root = SceneRoot(out _SubInput);
-            T.Go("Canvas", root, ui: true).Add<Canvas>().gameObject.Add<CanvasGroup>();
+            Build.Ui("Canvas", root).Add<Canvas>().gameObject.Add<CanvasGroup>();
             root.Add<Base>();
         });
         T.Scene(() =>
         {
-            _Manager = T.Go("Managers").Add<SceneManager>();
+            _Manager = Build.Obj("Managers").Add<SceneManager>();
             var root = SceneRoot(out _);
             _MainChild = root.transform.GetChild(0).gameObject;
             root.Add<Base>();

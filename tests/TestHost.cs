@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
@@ -142,8 +141,6 @@ public abstract class RunnerTest : HostTest, IDisposable
 
 public static class T
 {
-    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
     public static readonly string Root = Path.GetDirectoryName(Dir());
 
     static string Dir([CallerFilePath] string file = "") => Path.GetDirectoryName(file);
@@ -167,39 +164,6 @@ public static class T
 
     public static void Run(float seconds, float dt = 1 / 60f) => Steps(Mathf.CeilToInt(seconds / dt), dt);
 
-    public static GameObject Go(string name, GameObject parent = null, string tag = null, bool ui = false)
-    {
-        var go = new GameObject(name);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-        }
-        if (tag != null)
-        {
-            go.tag = tag;
-        }
-        if (ui)
-        {
-            go.AddComponent<RectTransform>();
-        }
-        return go;
-    }
-
-    // Adds a component and sets its fields: name, value, name, value...
-    public static C Add<C>(this GameObject go, params object[] fields) where C : Component
-    {
-        var c = go.AddComponent<C>();
-        for (var i = 0; i < fields.Length; i += 2)
-        {
-            Set(c, (string)fields[i], fields[i + 1]);
-        }
-        return c;
-    }
-
-    public static Button Button(GameObject parent, string name) => Go(name, parent, ui: true).Add<Button>();
-
-    public static Text Text(GameObject parent, string name) => Go(name, parent, ui: true).Add<Text>();
-
     // What the service stand-ins print while the action runs.
     public static string Out(Action action)
     {
@@ -220,24 +184,7 @@ public static class T
     // Presses a button as the event system would: only when it is active and interactable.
     public static void Click(Button button) => button.OnPointerClick(null);
 
-    public static D Data<D>(string name) where D : ScriptableObject => Resources.Load<D>("Data/" + name);
-
-    public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
-
-    public static V Get<V>(object target, string field) => (V)Field(target, field).GetValue(target);
-
-    static FieldInfo Field(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, All);
-            if (f != null)
-            {
-                return f;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    public static V Get<V>(object target, string field) => (V)Build.Get(target, field);
 }
 
 // A time server on a free loopback port: answers every ask with the body, or never answers.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
+using Example;
 using UniRx;
 using UnityEngine;
 using UnityGame.Touch;
@@ -28,7 +29,7 @@ public class TouchTests : HostTest
     public void DoubleClick_FiresOnlyOnAQuickSecondPressAfterAPause()
     {
         DoubleClick dc = null;
-        T.Scene(() => dc = T.Go("Touch").Add<DoubleClick>());
+        T.Scene(() => dc = Build.Obj("Touch").Add<DoubleClick>());
         T.Steps(1);
         var down = new List<Vector3>();
         var up = new List<Vector3>();
@@ -53,8 +54,8 @@ public class TouchTests : HostTest
         DoubleTouch2D touch = null;
         T.Scene(() =>
         {
-            T.Go("Camera", tag: "MainCamera").Add<Camera>().transform.position = new Vector3(0, 0, -10);
-            var target = T.Go("Target");
+            Build.Obj("Camera", tag: "MainCamera").Add<Camera>().transform.position = new Vector3(0, 0, -10);
+            var target = Build.Obj("Target");
             target.Add<BoxCollider2D>().size = new Vector2(2, 2);
             touch = target.Add<DoubleTouch2D>();
         });

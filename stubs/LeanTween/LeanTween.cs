@@ -48,13 +48,7 @@ public static class LeanTween
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
         var t = gameObject.transform;
-        var d = Add(gameObject, time);
-        d.Init = () =>
-        {
-            var from = t.position;
-            return r => t.position = Lerp(from, to, r);
-        };
-        return d;
+        return Vector(gameObject, time, () => t.position, v => t.position = v, () => to);
     }
 
     /// <summary>
@@ -63,25 +57,13 @@ public static class LeanTween
     public static LTDescr move(GameObject gameObject, Transform to, float time)
     {
         var t = gameObject.transform;
-        var d = Add(gameObject, time);
-        d.Init = () =>
-        {
-            var from = t.position;
-            return r => t.position = Lerp(from, to.position, r);
-        };
-        return d;
+        return Vector(gameObject, time, () => t.position, v => t.position = v, () => to.position);
     }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
         var t = gameObject.transform;
-        var d = Add(gameObject, time);
-        d.Init = () =>
-        {
-            var from = t.localPosition;
-            return r => t.localPosition = Lerp(from, to, r);
-        };
-        return d;
+        return Vector(gameObject, time, () => t.localPosition, v => t.localPosition = v, () => to);
     }
 
     public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
@@ -103,13 +85,7 @@ public static class LeanTween
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
         var t = gameObject.transform;
-        var d = Add(gameObject, time);
-        d.Init = () =>
-        {
-            var from = t.localScale;
-            return r => t.localScale = Lerp(from, to, r);
-        };
-        return d;
+        return Vector(gameObject, time, () => t.localScale, v => t.localScale = v, () => to);
     }
 
     /// <summary>
@@ -117,23 +93,7 @@ public static class LeanTween
     /// </summary>
     public static LTDescr alpha(GameObject gameObject, float to, float time)
     {
-        var d = Add(gameObject, time);
-        d.Init = () =>
-        {
-            var sr = gameObject.GetComponent<SpriteRenderer>();
-            if (sr == null)
-            {
-                return r => { };
-            }
-            var from = sr.color.a;
-            return r =>
-            {
-                var c = sr.color;
-                c.a = Lerp(from, to, r);
-                sr.color = c;
-            };
-        };
-        return d;
+        return Fade(gameObject, to, time, () => gameObject.GetComponent<SpriteRenderer>(), x => x.color, (x, c) => x.color = c);
     }
 
     public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time)
@@ -153,23 +113,7 @@ public static class LeanTween
     public static LTDescr alphaText(RectTransform rectTransform, float to, float time)
     {
         var gameObject = rectTransform.gameObject;
-        var d = Add(gameObject, time);
-        d.Init = () =>
-        {
-            var text = gameObject.GetComponent<Text>();
-            if (text == null)
-            {
-                return r => { };
-            }
-            var from = text.color.a;
-            return r =>
-            {
-                var c = text.color;
-                c.a = Lerp(from, to, r);
-                text.color = c;
-            };
-        };
-        return d;
+        return Fade(gameObject, to, time, () => gameObject.GetComponent<Text>(), x => x.color, (x, c) => x.color = c);
     }
 
     /// <summary>
@@ -243,6 +187,45 @@ public static class LeanTween
         }
         var d = new LTDescr(++_LastId, target, time);
         _Tweens.Add(d);
+        return d;
+    }
+
+    /// <summary>
+    /// A vector from its value when the tween starts to the target, read each frame.
+    /// </summary>
+    private static LTDescr Vector(GameObject target, float time, Func<Vector3> get, Action<Vector3> set, Func<Vector3> to)
+    {
+        var d = Add(target, time);
+        d.Init = () =>
+        {
+            var from = get();
+            return r => set(Lerp(from, to(), r));
+        };
+        return d;
+    }
+
+    /// <summary>
+    /// The alpha of a colour held by a component found when the tween starts; nothing when it
+    /// is missing.
+    /// </summary>
+    private static LTDescr Fade<C>(GameObject target, float to, float time, Func<C> find, Func<C, Color> get, Action<C, Color> set) where C : Component
+    {
+        var d = Add(target, time);
+        d.Init = () =>
+        {
+            var c = find();
+            if (c == null)
+            {
+                return r => { };
+            }
+            var from = get(c).a;
+            return r =>
+            {
+                var color = get(c);
+                color.a = Lerp(from, to, r);
+                set(c, color);
+            };
+        };
         return d;
     }
 

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityGame.App.Game;
+using UnityGame.App.Game.Define;
 using UnityGame.App.Manager;
 using UnityGame.App.Presenter;
 using UnityGame.Data;
@@ -233,6 +236,8 @@ public class MenuJobTests : RunnerTest
         Assert.Equal(": button|Label: \"Level 1\"|: button|Label: \"Level 2\"", List("PromotionUI/"));
         Assert.All(Build.Data<DataSkin>("Skin").Skins, x => Assert.Contains(Save.Game.Skins, y => y.ID == x.ID && y.Status == SkinStatus.Done));
         Assert.EndsWith("[AdBanner] Hide", Log.Split('\n').Last(x => x.StartsWith("[AdBanner]")).Trim());
+        // Level 2 gets a second front section, laid after the first.
+        T.Get<List<StagePromotion.SetData>>(Find<StagePromotion>(), "_SetData")[1].Level.PhaseFront.Add(new PhaseData { Phase = Phase.Front, String = "a", ID = 7 });
         Tap("Level 2");
         Until(() => Shown<Top>(), 1);
         _R.Do("click Start");
@@ -240,6 +245,7 @@ public class MenuJobTests : RunnerTest
         _R.RealTime = false;
         Until(() => Said("level: 2") > 0, 5);
         Assert.Equal(0, Said("level: 1"));
+        Assert.Equal(new[] { "a7", "c1" }, Stage.GetComponentsInChildren<Road>(true).Where(x => x.RoadInfo?.Phase != null).Select(x => x.RoadInfo.Phase.String + x.RoadInfo.Phase.ID).Distinct().OrderBy(x => x));
     }
 
     [Fact]

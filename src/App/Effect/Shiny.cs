@@ -87,8 +87,10 @@ namespace UnityGame.App.Effect
                     mesh.uv2 = uv2;
                 });
             
-            // sharedMesh is set to the generated mesh, which belongs to this component alone.
+            // sharedMesh is set to the generated mesh, which belongs to this component alone and
+            // goes with it.
             GetComponent<MeshFilter>().sharedMesh = mesh;
+            this.OnDestroyAsObservable().Subscribe(_ => DestroyImmediate(mesh));
 
         }
 

@@ -93,8 +93,8 @@ namespace UnityGame.App.Game
                 finished();
             });
             // Objects placed for a level are released once the player reaches a higher level;
-            // objects with level 0 or below are not released this way.
-            prov?.OnRoadInfoStream.Where(_ => BgObjectInfo != null).Where(x => x != null && x.Level != null && BgObjectInfo.Level.Lv > 0 && x.Level.Lv > BgObjectInfo.Level.Lv).Subscribe(x =>
+            // objects with no level, or level 0 or below, are not released this way.
+            prov?.OnRoadInfoStream.Where(_ => BgObjectInfo != null).Where(x => x != null && x.Level != null && BgObjectInfo.Level != null && BgObjectInfo.Level.Lv > 0 && x.Level.Lv > BgObjectInfo.Level.Lv).Subscribe(x =>
             {
                 finished();
             });

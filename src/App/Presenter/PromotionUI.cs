@@ -15,6 +15,11 @@ namespace UnityGame.App.Presenter
         [SerializeField]
         GameObject _OriginalItem;
 
+        /// <summary>
+        /// Buttons of the last opening, removed when the popup opens again.
+        /// </summary>
+        List<GameObject> _Items = new List<GameObject>();
+
         void Start()
         {
             // 入力されたステージ情報ごとにボタンを表示する
@@ -23,6 +28,8 @@ namespace UnityGame.App.Presenter
                 {
                     // The popup param must hold the StagePromotion.SetData list set by the opener.
                     var list = _PopupParam.GetParam<List<StagePromotion.SetData>>();
+                    _Items.ForEach(Destroy);
+                    _Items.Clear();
                     list.ForEach(x =>
                     {
                         // IndexOf returns the first match, so if the same entry appears twice in
@@ -32,6 +39,7 @@ namespace UnityGame.App.Presenter
                         // Each button is a clone of a template item, placed under the template's
                         // parent.
                         var item = Instantiate(_OriginalItem, _OriginalItem.transform.parent);
+                        _Items.Add(item);
                         item.SetActive(true);
                         item.GetComponentInChildren<Text>().text = x.Name;
 

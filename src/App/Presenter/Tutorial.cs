@@ -51,8 +51,9 @@ namespace UnityGame.App.Presenter
                 _Texts[(int)x]?.SetActive(true);
 
                 // Stops the previous status's tweens and completion hook before the new one
-                // starts. Listeners are never removed, so they pile up and re-run on each change.
+                // starts, then drops them, so each runs once.
                 _Cancel?.Invoke();
+                _Cancel.RemoveAllListeners();
                 anim.SetBool("IsReset", false);
 
                 switch (x)

@@ -26,6 +26,11 @@ namespace UnityEngine.Events
             _Listeners?.RemoveAll(x => Equals(x, call));
         }
 
+        public void RemoveAllListeners()
+        {
+            _Listeners?.Clear();
+        }
+
         // A snapshot, so listeners added or removed while invoking take effect from the next call.
         protected Delegate[] Calls()
         {
